@@ -11,7 +11,7 @@ namespace VELLAREX
             // Configuration files are read from the site's Configuration folder, resolved against
             // the application root.
             var configurationFolder = HttpContext.Current
-                .Server.MapPath($@"\Configuration\");
+                .Server.MapPath("~/Configuration/");
             
             // The callback reloads settings whenever a file in the folder changes; settings must
             // be loaded before the first request builds image links.

@@ -2,6 +2,8 @@ using System.Web.Http;
 using Swashbuckle.Application;
 using WebActivatorEx;
 
+[assembly: PreApplicationStartMethod(typeof(VELLAREX.SwaggerConfig), "Register")]
+
 namespace VELLAREX
 {
 	public class SwaggerConfig

@@ -29,7 +29,7 @@ namespace PetaPoco
             var setting = ConfigurationManager.ConnectionStrings[connectionStringName]
                 ?? throw new InvalidOperationException("No connection string named " + connectionStringName);
             var factory = DbProviderFactories.GetFactory(setting.ProviderName);
-            db = new NPoco.Database(setting.ConnectionString, NPoco.DatabaseType.SqlServer2012, factory)
+            db = new NPoco.Database(setting.ConnectionString, new PlainDatabaseType(setting.ProviderName), factory)
             {
                 EnableAutoSelect = false
             };
@@ -44,6 +44,14 @@ namespace PetaPoco
         public int Execute(string sql, params object[] args) => db.Execute(sql, args);
 
         public ITransaction GetTransaction() => new Transaction(db.GetTransaction());
+
+        // NPoco's defaults ('@' parameters); every query here is written whole, so no dialect is needed.
+        class PlainDatabaseType : NPoco.DatabaseType
+        {
+            readonly string providerName;
+            public PlainDatabaseType(string providerName) { this.providerName = providerName; }
+            public override string GetProviderName() => providerName;
+        }
 
         class Transaction : ITransaction
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -46,6 +47,12 @@ namespace VELLAREX.Tests
                 connection.Open();
                 using (var command = new NpgsqlCommand(sql, connection)) command.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>Empties the tables, then runs the inserts.</summary>
+        public static void Seed(string tables, string inserts)
+        {
+            Exec(string.Join(";", tables.Split(',').Select(t => "delete from " + t.Trim())) + ";" + inserts);
         }
 
         public static object Scalar(string sql)

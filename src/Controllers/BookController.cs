@@ -53,7 +53,7 @@ namespace VELLAREX.Controllers
                              " B_Name_TW,\r\n" +
                              " B_Name_EN,\r\n" +
                              " convert(varchar, B_Inday, 111) as B_Inday,\r\n" +
-                             " B_Img as Path\r\n" +
+                             " B_Img as Path, @Language as Language\r\n" +
                              " from cBook  ";
 
                 sql += " where B_Type = @B_Type and PublishDateSt <= getdate() and PublishDateEn >= getdate() and ExVerifyYn = 'Y'    " + where;
@@ -99,7 +99,7 @@ namespace VELLAREX.Controllers
                              "B_Lang,\r\n" +
                              "B_Price,\r\n" +
                              "B_Issuer,\r\n" +
-                             "B_Img2 as Path\r\n" +
+                             "B_Img2 as Path, @Language as Language\r\n" +
                              "from cBook\r\n" +
                              "WHERE B_No = @Id and PublishDateSt <= getdate() and PublishDateEn >= getdate() and ExVerifyYn = 'Y' ";
 

@@ -82,7 +82,7 @@ namespace VELLAREX.Controllers
         "SectionDesc, SectionLink FROM eEventDetail WHERE EvNo = @Id and EvLang = @Language ORDER BY DataSeq ASC, SectionType ASC";
                     RepData.Detail = DataHelper.DetailGrouping(DBHelper.GetData<EventDetail>(sql, param), param.Language);
 
-                    sql = "SELECT EM.EvNo, EvListImg, EvName, EvNameEn, EvAuthor, EvAuthorEn, EvYear\r\n" +
+                    sql = "SELECT EM.EvNo, EvListImg, EvName, EvNameEn, EvAuthor, EvAuthorEn, EvYear, @Language as Language\r\n" +
                           "FROM eRelation R\r\n" +
                           "LEFT JOIN eInitiative EM ON EM.EvNo = R.RelateNo\r\n" +
                           "WHERE R.EvNo = @Id ORDER BY DataSeq ASC, RelateType ASC";

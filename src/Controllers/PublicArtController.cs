@@ -94,7 +94,7 @@ namespace VELLAREX.Controllers
                     RepData.Detail = DataHelper.DetailGrouping(DBHelper.GetData<EventDetail>(sql, param), param.Language);
 
                     sql = "SELECT EM.EvNo, EvType, EvListImg, EvName, EvNameEn, EvAuthor, EvAuthorEn, EvYear, \r\n" +
-                          "EvOrder, ET.CodeDesc as TypeDesc, ET.CodeDescEn as TypeDescEn\r\n" +
+                          "EvOrder, ET.CodeDesc as TypeDesc, ET.CodeDescEn as TypeDescEn, @Language as Language\r\n" +
                             "FROM eRelation R\r\n" +
                             "LEFT JOIN ePublicArt EM ON EM.EvNo = R.RelateNo\r\n" +
                             " LEFT JOIN eCodeList as ET\r\n" +

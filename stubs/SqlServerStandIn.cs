@@ -46,7 +46,8 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// "ProcedureParameters" answers as SqlClient does, from PostgreSQL's catalog: restrictions
-        /// are catalog, schema, procedure name and parameter name, and names carry their '@'.
+        /// are catalog, schema, procedure name and parameter name, and names carry their '@'. The
+        /// OUT parameters of a function that returns a table are its result columns, not parameters.
         /// </summary>
         public override DataTable GetSchema(string collectionName, string[] restrictionValues)
         {
@@ -61,7 +62,7 @@ namespace SqlServerStandIn
                        p.data_type as ""DATA_TYPE"", p.character_maximum_length as ""CHARACTER_MAXIMUM_LENGTH""
                 from information_schema.parameters p
                 join information_schema.routines r on r.specific_schema = p.specific_schema and r.specific_name = p.specific_name
-                where r.routine_schema not in ('pg_catalog', 'information_schema')
+                where r.routine_schema not in ('pg_catalog', 'information_schema') and p.parameter_mode <> 'OUT'
                   and (@name::text is null or lower(r.routine_name) = lower(@name::text))
                   and (@parameter::text is null or lower('@' || p.parameter_name) = lower(@parameter::text))
                 order by r.routine_name, p.ordinal_position", Inner))

@@ -47,3 +47,25 @@ create function tsql_text_eq_int(text, integer) returns boolean language sql imm
 create function tsql_int_eq_text(integer, text) returns boolean language sql immutable as $$ select $1 = $2::integer $$;
 create operator = (leftarg = text, rightarg = integer, function = tsql_text_eq_int, commutator = =);
 create operator = (leftarg = integer, rightarg = text, function = tsql_int_eq_text, commutator = =);
+
+-- SP_SetLineMember(@LineMember_RSPN): the MemberList JSON array of LINE members (Name, Email, TAG,
+-- Memo, CREATEDT, UID). Stores each in LineMember (db/schema.sql), updating a known UID and
+-- inserting a new one, and returns the stored rows of this call. Anything but an array fails.
+create function SP_SetLineMember(LineMember_RSPN text)
+returns table("Name" varchar, "Email" varchar, "TAG" varchar, "Memo" varchar, "CREATEDT" timestamp, "UID" varchar)
+language plpgsql as $$
+declare member jsonb;
+begin
+  for member in select jsonb_array_elements(LineMember_RSPN::jsonb) loop
+    return query update LineMember l
+      set name = member->>'Name', email = member->>'Email', tag = member->>'TAG', memo = member->>'Memo',
+          createdt = (member->>'CREATEDT')::timestamp
+      where l.uid = member->>'UID'
+      returning l.name, l.email, l.tag, l.memo, l.createdt::timestamp, l.uid;
+    if not found then
+      return query insert into LineMember (name, email, tag, memo, createdt, uid)
+        values (member->>'Name', member->>'Email', member->>'TAG', member->>'Memo', (member->>'CREATEDT')::timestamp, member->>'UID')
+        returning LineMember.name, LineMember.email, LineMember.tag, LineMember.memo, LineMember.createdt::timestamp, LineMember.uid;
+    end if;
+  end loop;
+end $$;

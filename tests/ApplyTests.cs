@@ -1,0 +1,93 @@
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Xunit;
+
+namespace VELLAREX.Tests
+{
+    public class ApplyTests
+    {
+        [Fact]
+        public void ApplysAndApplyShowOnlyOpenCallsWithTheirSwitches()
+        {
+            Db.Seed("eApplInfo",
+                "insert into eApplInfo (ApNo,ApTitle,ApDateStart,ApDateEnd,ApEnableYn,ExTitleYn,AwImgYn) values " +
+                "('OPEN','開放','2000-01-01','2100-01-01','Y','Y','N'),('PAST','過期','2000-01-01','2001-01-01','Y','Y','Y'),('OFF','停用','2000-01-01','2100-01-01','N','Y','Y')");
+
+            Assert.Equal("OPEN", (string)Api.Post("/api/applys", new { })["data"].Single()["id"]);
+            var open = Api.Post("/api/apply", new { id = "OPEN" })["data"];
+            Assert.Equal("Y", (string)open["exSetting"]["title"]);
+            Assert.Equal("N", (string)open["awSetting"]["img"]);
+            Assert.Equal("2000-01-01", (string)open["ApplyStartDate"]);
+            Assert.Null((string)Api.Post("/api/apply", new { id = "PAST" })["data"]);
+        }
+
+        [Fact]
+        public void UploadSavesEachFileUnderFileRootAndListsItsLink()
+        {
+            var form = new MultipartFormDataContent
+            {
+                { new ByteArrayContent(Encoding.UTF8.GetBytes("front")), "f1", "front.jpg" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes("back")), "f2", "back.png" }
+            };
+            var response = Api.Send(new HttpRequestMessage(HttpMethod.Post, new System.Uri("/api/upload", System.UriKind.Relative)) { Content = form });
+            var result = Newtonsoft.Json.Linq.JObject.Parse(response.Content.ReadAsStringAsync().Result);
+
+            Assert.Equal(2, (int)result["count"]);
+            var names = result["data"].Select(d => ((string)d).Substring("http://localhost/files/Apply/".Length)).ToList();
+            Assert.EndsWith("0000.jpg", names[0]);
+            Assert.EndsWith("0001.png", names[1]);
+            Assert.Equal("back", File.ReadAllText(Path.Combine("/tmp/vellarex-files/Apply", names[1])));
+
+            Api.Post("/api/upload", new { }, HttpStatusCode.BadRequest);
+        }
+
+        static object Application(string artistText) => new
+        {
+            applyId = "AP1", name = "Ann", email = "ann@example.test", identity = "A123", birthday = "1990-05-06",
+            frontData = new { data = new[] { "http://localhost/files/Apply/front.jpg" } },
+            backData = new { data = new string[0] },
+            title = "T", content = "C", team = "Team", spaceData = new { data = new[] { "http://localhost/files/Apply/" } },
+            dynamicValidateForm = new { domains = new[] { new { value = "first" }, new { value = artistText } } },
+            uploadWorksForm = new { domains = new[]
+            {
+                new { author = "W1", pics = new[] { "http://localhost/files/Apply/p1.jpg", "http://localhost/files/Apply/p2.jpg" } },
+                new { author = "W2", pics = new[] { "p3.jpg" } }
+            } }
+        };
+
+        [Fact]
+        public void SendStoresTheApplicationThatCheckAndStatusThenFind()
+        {
+            Db.Seed("eApplMain, eApplArtist, eApplArtwork, eApplArtworkImg, eCodeList",
+                "insert into eCodeList values ('EVT01017','001','審核中','Pending',1,'Y','Y')");
+
+            Assert.Equal(1, (int)Api.Post("/api/apply/send", Application("second"))["count"]);
+
+            Assert.Equal("Apply/front.jpg|null|", Db.Scalar("select apidfront || '|' || coalesce(apidback, 'null') || '|' || exspace from eApplMain where apno = 'AP1' and apbirthday = '1990-05-06'"));
+            Assert.Equal("1:first,2:second", Db.Scalar("select string_agg(exseq || ':' || exartdesc, ',' order by exseq) from eApplArtist"));
+            Assert.Equal("1:W1,2:W2", Db.Scalar("select string_agg(awseq || ':' || awname, ',' order by awseq) from eApplArtwork"));
+            Assert.Equal("1.1:Apply/p1.jpg,1.2:Apply/p2.jpg,2.1:Apply/p3.jpg",
+                Db.Scalar("select string_agg(awseq || '.' || dataseq || ':' || awimg, ',' order by awseq, dataseq) from eApplArtworkImg"));
+
+            Assert.Equal(1, (int)Api.Post("/api/apply/check", new { applyId = "AP1", identity = "A123" })["count"]);
+            Assert.Equal("審核中", (string)Api.Post("/api/apply/status", new { applyId = "AP1", identity = "A123", email = "ann@example.test" })["data"]);
+            var unknown = Api.Post("/api/apply/status", new { applyId = "AP1", identity = "A123", email = "other@example.test" });
+            Assert.Equal(0, (int)unknown["count"]);
+            Assert.Null((string)unknown["data"]);
+        }
+
+        [Fact]
+        public void SendThatFailsPartWayLeavesNoRowBehind()
+        {
+            Db.Seed("eApplMain, eApplArtist, eApplArtwork, eApplArtworkImg", "");
+
+            Api.Post("/api/apply/send", Application(new string('x', 5000)), HttpStatusCode.BadRequest);
+
+            Assert.Equal(0L, Db.Scalar("select count(*) from eApplMain"));
+            Assert.Equal(0L, Db.Scalar("select count(*) from eApplArtist"));
+        }
+    }
+}

@@ -274,16 +274,16 @@ namespace VELLAREX.Controllers
                     if (retData.ExhibitionType == "002" || retData.ExhibitionType == "003") //如果展覽為座談、導覽
                     {
                         strSql = @"SELECT R.DataSeq as DataSeq, RelateType, R.EvNo, ExType as EvType, ExType as EvSubType, 
-ExListImg as EvListImg, ExName as EvName, ExNameEn asEvNameEn, 
+ExListImg as EvListImg, ExName as EvName, ExNameEn as EvNameEn, 
 CONVERT(varchar, ExDateSt, 120) as EvDateSt, CONVERT(varchar, ExDateEn, 120) as EvDateEn,
-ExInfo asEvInfo, ExInfoEn as EvInfoEn, ExOrder EvOrder, ExShowTimes as EvShowTimes, 
+ExInfo as EvInfo, ExInfoEn as EvInfoEn, ExOrder EvOrder, ExShowTimes as EvShowTimes, 
 ET.CodeDesc as TypeDesc, ET.CodeDescEn as TypeDescEn, 
 ST.CodeDesc as SubTypeDesc, ST.CodeDescEn as SubTypeDescEn,
 MediaNo, CONVERT(varchar, PublishDate, 120) as PublishDate, MediaOrder, 
 MediaTitle, MediaTitleEn, MediaSubtitle, MediaSubtitleEn, MediaUrl, IsYT, MediaImg, 
 R.RelateNo, LC.CodeDesc as LocationDesc, LC.CodeDescEn as LocationDescEn
                         FROM eRelation R
-                        LEFT JOIN eEventMain EM ON EM.ExNo = R.RelateNo AND R.RelateType IN ('001', '002')
+                        LEFT JOIN eExhibition EM ON EM.ExNo = R.RelateNo AND R.RelateType IN ('001', '002')
                         LEFT JOIN eCodeList as ET
                         ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                         LEFT JOIN eCodeList as LC

@@ -66,7 +66,7 @@ namespace VELLAREX.Controllers
 						,isnull(A.CN_Title_TW,'') as CN_Title_TW, isnull(A.CN_Title_EN,'') as CN_Title_EN
 						,isnull(A.CN_Description_TW,'') as CN_Description_TW, isnull(A.CN_Description_EN,'') as CN_Description_EN
 						,isnull(A.CN_Age,'') as CN_Age, isnull(A.CN_AgeDesc,'') as CN_AgeDesc
-                        ,A.CN_Size_H, A.CN_Size_W, A.CN_Size_D  ,isnull(A.CN_SpecDesc,'') as CN_Size_Desc
+                        ,A.CN_Size_H, A.CN_Size_W, A.CN_Size_D  ,isnull(A.CN_SpecDesc,'') as CN_SpecDesc
                         ,isnull(A.CN_RecordGroups,'') as CN_RecordGroups, isnull(A.CN_SubRecordGroups,'') as CN_SubRecordGroups, isnull(A.CN_Set,'') as CN_Set, isnull(A.CN_File,'') as CN_File, isnull(A.CN_Case,'') as CN_Case, isnull(A.CN_CollType,'') as CN_CollType
 						,A.VA_No as VA_ID, B.VA_AuthCH ,B.VA_AuthEN
 						,isnull(CI.ImgPath,'') as PreImage

@@ -28,7 +28,7 @@ database() {
   pg_lsclusters -h | grep -q "^$version main" || pg_createcluster "$version" main >/dev/null
   pg_ctlcluster "$version" main start 2>/dev/null || true
   until su postgres -c "pg_isready -q"; do sleep 1; done
-  if [ "${1:-}" = fresh ]; then su postgres -c "dropdb --if-exists $DB"; fi
+  if [ "${1:-}" = fresh ]; then su postgres -c "dropdb --if-exists --force $DB"; fi
   su postgres -c "psql -tAc \"select 1 from pg_roles where rolname='$DB'\"" | grep -q 1 ||
     su postgres -c "psql -qc \"create role $DB login password '$DB'\""
   if ! su postgres -c "psql -tAc \"select 1 from pg_database where datname='$DB'\"" | grep -q 1; then

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Description;
-using System.Web.Http.Routing;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Swashbuckle.Swagger.Annotations;
@@ -57,8 +56,9 @@ namespace Swashbuckle.Application
         internal JObject BuildDocument(HttpConfiguration configuration)
         {
             var summaries = ReadSummaries();
+            var apis = configuration.Services.GetApiExplorer().ApiDescriptions;
             var paths = new JObject();
-            foreach (var api in configuration.Services.GetApiExplorer().ApiDescriptions.OrderBy(a => a.RelativePath))
+            foreach (var api in apis.OrderBy(a => a.RelativePath))
             {
                 var path = "/" + api.RelativePath.Split('?')[0];
                 var operation = new JObject
@@ -88,8 +88,7 @@ namespace Swashbuckle.Application
                 item[api.HttpMethod.Method.ToLowerInvariant()] = operation;
             }
             // A controller's own summary describes its tag.
-            var tags = configuration.Services.GetApiExplorer().ApiDescriptions
-                .Select(a => a.ActionDescriptor.ControllerDescriptor).Distinct()
+            var tags = apis.Select(a => a.ActionDescriptor.ControllerDescriptor).Distinct()
                 .Where(c => summaries.ContainsKey("T:" + c.ControllerType.FullName))
                 .Select(c => new JObject { ["name"] = c.ControllerName, ["description"] = summaries["T:" + c.ControllerType.FullName] });
             return new JObject

@@ -26,8 +26,13 @@ database() {
   local version
   version=$(ls /usr/lib/postgresql | sort -n | tail -1)
   pg_lsclusters -h | grep -q "^$version main" || pg_createcluster "$version" main >/dev/null
-  pg_ctlcluster "$version" main start 2>/dev/null || true
-  until su postgres -c "pg_isready -q"; do sleep 1; done
+  if pg_lsclusters -h | grep -q "^$version main [0-9]* down"; then
+    # a server killed without a shutdown leaves its socket lock behind, naming a PID that may be reused
+    rm -f /var/run/postgresql/.s.PGSQL.5432.lock
+    pg_ctlcluster "$version" main start </dev/null >/dev/null 2>&1 || true
+  fi
+  for _ in $(seq 1 60); do su postgres -c "pg_isready -q" && break; sleep 1; done
+  su postgres -c "pg_isready -q" || { tail -5 /var/log/postgresql/postgresql-"$version"-main.log >&2; return 1; }
   if [ "${1:-}" = fresh ]; then su postgres -c "dropdb --if-exists --force $DB"; fi
   su postgres -c "psql -tAc \"select 1 from pg_roles where rolname='$DB'\"" | grep -q 1 ||
     su postgres -c "psql -qc \"create role $DB login password '$DB'\""
@@ -63,9 +68,9 @@ http {
 }
 CONF
   MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:$FCGI_PORT \
-    > "$RUN_DIR/fastcgi.log" 2>&1 &
+    </dev/null > "$RUN_DIR/fastcgi.log" 2>&1 &
   FCGI_PID=$!
-  nginx -c "$RUN_DIR/nginx.conf" -p "$RUN_DIR" &
+  nginx -c "$RUN_DIR/nginx.conf" -p "$RUN_DIR" </dev/null > "$RUN_DIR/nginx.log" 2>&1 &
   NGINX_PID=$!
   trap 'kill $NGINX_PID $FCGI_PID 2>/dev/null || true' EXIT
 }

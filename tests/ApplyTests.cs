@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace VELLAREX.Tests
@@ -44,9 +45,9 @@ namespace VELLAREX.Tests
             Api.Post("/api/upload", new { }, HttpStatusCode.BadRequest);
         }
 
-        static object Application(string artistText) => new
+        static object Application(string artistText, string applyId = "AP1") => new
         {
-            applyId = "AP1", name = "Ann", email = "ann@example.test", identity = "A123", birthday = "1990-05-06",
+            applyId, name = "Ann", email = "ann@example.test", identity = "A123", birthday = "1990-05-06",
             frontData = new { data = new[] { "http://localhost/files/Apply/front.jpg" } },
             backData = new { data = new string[0] },
             title = "T", content = "C", team = "Team", spaceData = new { data = new[] { "http://localhost/files/Apply/" } },
@@ -88,6 +89,24 @@ namespace VELLAREX.Tests
 
             Assert.Equal(0L, Db.Scalar("select count(*) from eApplMain"));
             Assert.Equal(0L, Db.Scalar("select count(*) from eApplArtist"));
+        }
+
+        [Fact]
+        public void OverlappingSendsAndReadsEachRunOnTheirOwn()
+        {
+            Db.Seed("eApplMain, eApplArtist, eApplArtwork, eApplArtworkImg, eInitiative",
+                "insert into eInitiative (EvNo,EvName,PublishDateSt,PublishDateEn,VerifyYn) values ('I1','創','2000-01-01','2100-01-01','Y')");
+            ServicePointManager.DefaultConnectionLimit = 64;
+
+            var sends = Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() => Api.Post("/api/apply/send",
+                Application(i % 2 == 0 ? "second" : new string('x', 5000), "AP" + i), i % 2 == 0 ? HttpStatusCode.OK : HttpStatusCode.BadRequest), TaskCreationOptions.LongRunning)).ToArray();
+            var reads = Enumerable.Range(0, 32).Select(i => Task.Factory.StartNew(() => (string)Api.Post("/api/Initiatives", new { lang = "TW" })["data"].Single()["id"], TaskCreationOptions.LongRunning)).ToArray();
+            Task.WaitAll(sends.Concat<Task>(reads).ToArray());
+
+            Assert.All(reads, read => Assert.Equal("I1", read.Result));
+            Assert.Equal("AP0:2:2:3,AP2:2:2:3,AP4:2:2:3,AP6:2:2:3", Db.Scalar(
+                "select string_agg(apno || ':' || (select count(*) from eApplArtist a where a.apno = m.apno) || ':' || " +
+                "(select count(*) from eApplArtwork w where w.apno = m.apno) || ':' || (select count(*) from eApplArtworkImg g where g.apno = m.apno), ',' order by apno) from eApplMain m"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using PetaPoco;
+using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
@@ -8,10 +9,14 @@ namespace VELLAREX.Helper
 {
     public static class DBHelper
     {
+        // A Database holds its connection and transaction: each request thread gets its own.
+        [ThreadStatic]
+        static Database threadDb;
+
         /// <summary>
         /// PetaPoco
         /// </summary>
-        public static Database db = new Database("ZALVERO");
+        public static Database db => threadDb ?? (threadDb = new Database("ZALVERO"));
 
         public static List<T> GetData<T>(string SQL, object Param)
         {

@@ -1,8 +1,9 @@
 // Stand-in for SQL Server, which cannot be had here: a small ADO.NET provider over Npgsql that lets
-// the project's T-SQL run unchanged on PostgreSQL. It rewrites what PostgreSQL cannot parse, sends
-// string parameters untyped so PostgreSQL infers their type as SQL Server converts implicitly, runs
-// stored procedures and answers GetSchema("ProcedureParameters"). init.sql beside it defines the
-// T-SQL built-ins the queries call.
+// the project's T-SQL run unchanged on PostgreSQL. It rewrites what PostgreSQL cannot parse and what
+// it reads otherwise than SQL Server (NULLs sort lowest, LIKE ignores case), sends string parameters
+// untyped so PostgreSQL infers their type as SQL Server converts implicitly, runs stored procedures
+// and answers GetSchema("ProcedureParameters"). init.sql beside it defines the T-SQL built-ins the
+// queries call.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -183,12 +184,21 @@ namespace SqlServerStandIn
         static readonly Regex ConvertHead = new Regex(@"\bCONVERT\s*\(\s*(n?varchar|date)\s*,", RegexOptions.IgnoreCase);
         static readonly Regex CrossApply = new Regex(@"\bCROSS\s+APPLY\b", RegexOptions.IgnoreCase);
         static readonly Regex PositionalParameter = new Regex(@"@(\d+)\b");
+        static readonly Regex OrderByList = new Regex(@"(\bORDER\s+BY\s+)([\w.]+(?:\s+(?:ASC|DESC)\b)?(?:\s*,\s*[\w.]+(?:\s+(?:ASC|DESC)\b)?)*)", RegexOptions.IgnoreCase);
+        static readonly Regex OrderByItem = new Regex(@"[\w.]+(?:\s+(ASC|DESC)\b)?", RegexOptions.IgnoreCase);
+        static readonly Regex Like = new Regex(@"\bLIKE\b", RegexOptions.IgnoreCase);
 
-        /// <summary>Rewrites the T-SQL that PostgreSQL cannot parse; the rest passes as it is.</summary>
+        /// <summary>
+        /// Rewrites the T-SQL that PostgreSQL cannot parse, sorts NULLs lowest in every ORDER BY
+        /// item and makes LIKE ignore case, as SQL Server does; the rest passes as it is.
+        /// </summary>
         public static string Rewrite(string sql)
         {
             sql = ConvertHead.Replace(sql, m => "tsql_convert_" + (m.Groups[1].Value.ToLowerInvariant() == "date" ? "date" : "varchar") + "(");
             sql = CrossApply.Replace(sql, "CROSS JOIN LATERAL");
+            sql = OrderByList.Replace(sql, list => list.Groups[1].Value + OrderByItem.Replace(list.Groups[2].Value, item =>
+                item.Value + (item.Groups[1].Value.Equals("DESC", StringComparison.OrdinalIgnoreCase) ? " NULLS LAST" : " NULLS FIRST")));
+            sql = Like.Replace(sql, "ILIKE");
             sql = PositionalParameter.Replace(sql, "@p$1");
             return sql.Replace('\u3000', ' ');
         }

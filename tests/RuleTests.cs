@@ -47,5 +47,26 @@ namespace VELLAREX.Tests
             Assert.Null(Api.Post("/api/newsList", new { lang = "" }));
             Assert.Null(Api.Post("/api/Residency", new { lang = "", id = "R1" }));
         }
+
+        [Fact]
+        public void NullSortsFirstAscendingAndLastDescendingAsOnSqlServer()
+        {
+            Db.Seed("eEventMain, cBook",
+                "insert into eEventMain (EvNo,EvType,EvName,EvDateSt) values ('N1','004','一','2026-01-01'),('N0','004','無',null),('N2','004','二','2026-02-01');" +
+                "insert into cBook (B_No,B_Type,B_Name_TW,PublishDateSt,PublishDateEn,ExVerifyYn,ExOrder) values " +
+                "('B1','001','一','2000-01-01','2100-01-01','Y',1),('B0','001','無','2000-01-01','2100-01-01','Y',null)");
+
+            Assert.Equal(new[] { "N2", "N1", "N0" }, Api.Post("/api/newsList", new { lang = "TW" })["data"].Select(n => (string)n["id"]));
+            Assert.Equal(new[] { "無", "一" }, Api.Post("/api/BookList", new { lang = "TW", B_Type = "001" })["data"].Select(b => (string)b["B_Name"]));
+        }
+
+        [Fact]
+        public void LikeSearchIgnoresCaseAsOnSqlServer()
+        {
+            Db.Seed("cBook",
+                "insert into cBook (B_No,B_Type,B_Name_TW,B_Name_EN,PublishDateSt,PublishDateEn,ExVerifyYn) values ('B1','001','書','Book One','2000-01-01','2100-01-01','Y')");
+
+            Assert.Equal(1, (int)Api.Post("/api/BookList", new { lang = "EN", B_Type = "001", B_Name = "bOOK o" })["count"]);
+        }
     }
 }

@@ -184,8 +184,9 @@ namespace SqlServerStandIn
         static readonly Regex ConvertHead = new Regex(@"\bCONVERT\s*\(\s*(n?varchar|date)\s*,", RegexOptions.IgnoreCase);
         static readonly Regex CrossApply = new Regex(@"\bCROSS\s+APPLY\b", RegexOptions.IgnoreCase);
         static readonly Regex PositionalParameter = new Regex(@"@(\d+)\b");
-        static readonly Regex OrderByList = new Regex(@"(\bORDER\s+BY\s+)([\w.]+(?:\s+(?:ASC|DESC)\b)?(?:\s*,\s*[\w.]+(?:\s+(?:ASC|DESC)\b)?)*)", RegexOptions.IgnoreCase);
-        static readonly Regex OrderByItem = new Regex(@"[\w.]+(?:\s+(ASC|DESC)\b)?", RegexOptions.IgnoreCase);
+        const string OrderByItemPattern = @"[\w.]+(?:\s+(ASC|DESC)\b)?";
+        static readonly Regex OrderByItem = new Regex(OrderByItemPattern, RegexOptions.IgnoreCase);
+        static readonly Regex OrderByList = new Regex(@"(\bORDER\s+BY\s+)(" + OrderByItemPattern + @"(?:\s*,\s*" + OrderByItemPattern + ")*)", RegexOptions.IgnoreCase);
         static readonly Regex Like = new Regex(@"\bLIKE\b", RegexOptions.IgnoreCase);
 
         /// <summary>

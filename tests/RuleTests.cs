@@ -1,9 +1,12 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
+using VELLAREX.Models;
 using Xunit;
 
 namespace VELLAREX.Tests
 {
-    /// <summary>Rules the read jobs rest on, through the started program.</summary>
+    /// <summary>Rules the read jobs rest on, through the started program or in process.</summary>
     public class RuleTests
     {
         [Fact]
@@ -67,6 +70,19 @@ namespace VELLAREX.Tests
                 "insert into cBook (B_No,B_Type,B_Name_TW,B_Name_EN,PublishDateSt,PublishDateEn,ExVerifyYn) values ('B1','001','書','Book One','2000-01-01','2100-01-01','Y')");
 
             Assert.Equal(1, (int)Api.Post("/api/BookList", new { lang = "EN", B_Type = "001", B_Name = "bOOK o" })["count"]);
+        }
+
+        [Fact]
+        public void DatesSplitIntoYearMonthAndDayWhateverTheServerCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var date = new OutputDate("2026-05-06 10:00:00");
+                Assert.Equal(new[] { "2026", "05", "06" }, new[] { date.DateYear, date.DateMonth, date.DateDay });
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
     }
 }

@@ -27,7 +27,8 @@ namespace VELLAREX.BLL
                 watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.CreationTime;
                 // Each event starts a thread that sets the flag and waits 5 seconds. The first
                 // thread to wake clears the flag and reloads, so a burst of events usually gives
-                // one reload. The handler runs on that background thread.
+                // one reload. The handler runs on that background thread; a reload that fails,
+                // such as on a file still being written, keeps what was loaded before.
                 watcher.Changed += delegate (object sender, FileSystemEventArgs e)
                 {
                     new Thread(() =>
@@ -37,7 +38,7 @@ namespace VELLAREX.BLL
                         if (isWatcherUpdate)
                         {
                             isWatcherUpdate = false;
-                            handler.Invoke();
+                            try { handler.Invoke(); } catch (Exception) { }
                         }
                     }).Start();
                 };

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
@@ -8,7 +8,7 @@ namespace VELLAREX.Helper
 {
     public static class XmlSerializerHelper
     {
-        static readonly Dictionary<string, XmlSerializer> serializerCache = new Dictionary<string, XmlSerializer>();
+        static readonly ConcurrentDictionary<string, XmlSerializer> serializerCache = new ConcurrentDictionary<string, XmlSerializer>();
         static readonly object syncRoot = new object();
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace VELLAREX.Helper
                     if (!serializerCache.TryGetValue(type.FullName, out serializer))
                     {
                         serializer = new XmlSerializer(type);
-                        serializerCache.Add(type.FullName, serializer);
+                        serializerCache.TryAdd(type.FullName, serializer);
                     }
                 }
             }

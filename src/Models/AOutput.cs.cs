@@ -455,7 +455,7 @@ namespace VELLAREX.Models
                     // Month and day come out zero-padded, so the fifth month gives "05". When the
                     // text does not parse, year, month and day stay null and original still
                     // carries the raw text.
-                    var inner = outputDate.ToString("yyyy/MM/dd").Split('/');
+                    var inner = outputDate.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture).Split('/');
 
                     DateYear = inner[0];
                     DateMonth = inner[1];

@@ -77,13 +77,11 @@ namespace VELLAREX.Models
         public string SectionContent { get; set; }
 
         /// <summary>
-        /// Substring test: types "002" and "006" become image URLs, but so would any fragment such
-        /// as "2" or "02,0" that occurs in the string, and a null SectionType throws. Blank content
-        /// is returned unchanged.
+        /// Types "002" and "006" become image URLs. Blank content is returned unchanged.
         /// </summary>
         [JsonProperty("content")]
         public string OuputContent =>
-            "002,006".Contains(SectionType) && !string.IsNullOrWhiteSpace(SectionContent) 
+            (SectionType == "002" || SectionType == "006") && !string.IsNullOrWhiteSpace(SectionContent) 
                 ? $"{ConfigManager.SystemSettings.ImageDomain.TrimEnd('/')}/{SectionContent}" +
                   $"?v={DataHelper.GetVersion()}"
                 : SectionContent;
@@ -93,11 +91,11 @@ namespace VELLAREX.Models
 
         /// <summary>
         /// Types "003" and "012" are treated as file links under the image domain; other types
-        /// return the link as stored. The same substring matching applies.
+        /// return the link as stored.
         /// </summary>
         [JsonProperty("link")]
         public string OuputLink =>
-            "003,012".Contains(SectionType) && !string.IsNullOrWhiteSpace(SectionLink) 
+            (SectionType == "003" || SectionType == "012") && !string.IsNullOrWhiteSpace(SectionLink) 
                 ? $"{ConfigManager.SystemSettings.ImageDomain.TrimEnd('/')}/{SectionLink}" +
                   $"?v={DataHelper.GetVersion()}"
                 : SectionLink;

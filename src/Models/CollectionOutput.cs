@@ -30,7 +30,7 @@ namespace VELLAREX.Models
         {
             get
             {
-                if (("002,006".Contains(SectionType)) && !string.IsNullOrWhiteSpace(SectionContent)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') +"/"+ SectionContent + string.Format("?v={0}", DataHelper.GetVersion());
+                if ((SectionType == "002" || SectionType == "006") && !string.IsNullOrWhiteSpace(SectionContent)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') +"/"+ SectionContent + string.Format("?v={0}", DataHelper.GetVersion());
                 else return SectionContent;
             }
         }
@@ -41,9 +41,9 @@ namespace VELLAREX.Models
         {
             get
             {
-                // The same substring test on "003,012" picks the section types whose link is a
+                // The types "003" and "012" are the section types whose link is a
                 // stored file path; other links pass through unchanged.
-                if (("003,012".Contains(SectionType)) && !string.IsNullOrWhiteSpace(SectionLink)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') +"/"+ SectionLink + string.Format("?v={0}", DataHelper.GetVersion());
+                if ((SectionType == "003" || SectionType == "012") && !string.IsNullOrWhiteSpace(SectionLink)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') +"/"+ SectionLink + string.Format("?v={0}", DataHelper.GetVersion());
                 else return SectionLink;
             }
         }

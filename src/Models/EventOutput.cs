@@ -208,9 +208,8 @@ namespace VELLAREX.Models
         {
             get
             {
-                // Same substring match as CFDetail: "02" or "" also count as image sections, and
-                // null SectionType throws.
-                if (("002,006".Contains(SectionType)) && !string.IsNullOrWhiteSpace(SectionContent)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') +"/"+ SectionContent + string.Format("?v={0}", DataHelper.GetVersion());
+                // Same type match as CFDetail: only "002" and "006" are image sections.
+                if ((SectionType == "002" || SectionType == "006") && !string.IsNullOrWhiteSpace(SectionContent)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') +"/"+ SectionContent + string.Format("?v={0}", DataHelper.GetVersion());
                 else return SectionContent;
             }
         }
@@ -221,7 +220,7 @@ namespace VELLAREX.Models
         {
             get
             {
-                if (("003,012".Contains(SectionType)) && !string.IsNullOrWhiteSpace(SectionLink)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') + "/" + SectionLink + string.Format("?v={0}", DataHelper.GetVersion());
+                if ((SectionType == "003" || SectionType == "012") && !string.IsNullOrWhiteSpace(SectionLink)) return ConfigManager.SystemSettings.ImageDomain.TrimEnd('/') + "/" + SectionLink + string.Format("?v={0}", DataHelper.GetVersion());
                 else return SectionLink;
             }
         }

@@ -42,7 +42,27 @@ namespace VELLAREX.Tests
             Assert.EndsWith("0001.png", names[1]);
             Assert.Equal("back", File.ReadAllText(Path.Combine("/tmp/vellarex-files/Apply", names[1])));
 
-            Api.Post("/api/upload", new { }, HttpStatusCode.BadRequest);
+            Api.Post("/api/upload", new { }, HttpStatusCode.UnsupportedMediaType);
+            var page = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("<%@ Page %>")), "f", "page.aspx" } };
+            Assert.Equal(HttpStatusCode.BadRequest, Api.Send(new HttpRequestMessage(HttpMethod.Post, new System.Uri("/api/upload", System.UriKind.Relative)) { Content = page }).StatusCode);
+            Assert.Empty(Directory.GetFiles("/tmp/vellarex-files/Apply", "*.aspx"));
+        }
+
+        [Fact]
+        public void OverlappingUploadsKeepEachFile()
+        {
+            ServicePointManager.DefaultConnectionLimit = 64;
+
+            var uploads = Enumerable.Range(0, 48).Select(i => Task.Factory.StartNew(() =>
+            {
+                var form = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("file" + i)), "f", "f.jpg" } };
+                var response = Api.Send(new HttpRequestMessage(HttpMethod.Post, new System.Uri("/api/upload", System.UriKind.Relative)) { Content = form });
+                return ((string)Newtonsoft.Json.Linq.JObject.Parse(response.Content.ReadAsStringAsync().Result)["data"].Single()).Split('/').Last();
+            }, TaskCreationOptions.LongRunning)).ToArray();
+            Task.WaitAll(uploads);
+
+            Assert.Equal(48, uploads.Select(u => u.Result).Distinct().Count());
+            Assert.All(Enumerable.Range(0, 48), i => Assert.Equal("file" + i, File.ReadAllText(Path.Combine("/tmp/vellarex-files/Apply", uploads[i].Result))));
         }
 
         static object Application(string artistText, string applyId = "AP1") => new

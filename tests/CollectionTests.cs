@@ -52,6 +52,7 @@ namespace VELLAREX.Tests
             Assert.Equal(new[] { "C002", "C003", "C001" }, Ids("/api/CollectionList_NotSearch", new { lang = "TW", type = "*" }));
             Assert.Equal(new[] { "C002", "C003", "C001" }, Ids("/api/CollectionList_NotSearch", new { lang = "TW", type = "" }));
             Assert.Equal(new[] { "C003" }, Ids("/api/CollectionList_NotSearch", new { lang = "TW", type = "2" }));
+            Assert.Equal(3, (int)Api.Post("/api/CollectionList_NotSearch", new { lang = "TW", type = "*" })["count"]);
         }
 
         [Fact]
@@ -64,6 +65,14 @@ namespace VELLAREX.Tests
             var featured = Api.Post("/api/CollectionList", new { lang = "TW", type = "4", tags = new[] { "K2" } })["data"].Single();
             Assert.Equal("G1", (string)featured["id"]);
             Assert.Equal("水", (string)featured["tags"]);
+
+            // Whole codes only, and an item matching several classes or tags is listed once.
+            Db.Exec("insert into cCollection (CN_Rno,CN_Type,CN_Class,CN_Keywords,CN_Title_TW,Is_Publish,Is_Featured,MODIFYDT) values ('C005','1','C11','K1','十一',1,0,'2026-01-05');" +
+                "insert into cCollectionFeatured values ('G2','g2.jpg','二','Two','介紹','Info','','K1,K2',2,1,'2026-01-03')");
+            var several = Api.Post("/api/CollectionList", new { lang = "TW", type = "1", classes = new[] { "C1", "C2" }, tags = new[] { "K1", "K2" } });
+            Assert.Equal(new[] { "C002", "C001" }, several["data"].Select(c => (string)c["id"]));
+            Assert.Equal(2, (int)several["count"]);
+            Assert.Equal(new[] { "G2", "G1" }, Ids("/api/CollectionList", new { lang = "TW", type = "4", tags = new[] { "K1", "K2", "K" } }));
         }
 
         [Fact]

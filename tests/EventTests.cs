@@ -60,12 +60,17 @@ namespace VELLAREX.Tests
         [Fact]
         public void TagNamesRepeatedByTheTagFilterAreListedOnce()
         {
-            SeedEvents();
+            SeedEvents("insert into eCodeList values ('EVT01006','T3','藝術節','Art Fair',3,'Y','Y');" +
+                "insert into eEventMain (EvNo,EvType,EvName,EvNameEn,EvDateSt,EvDateEn,EvLocationNo,EvTagSet,EvOrder,EvAge,VerifyYn,PublishYn,PublishDateSt,PublishDateEn) values " +
+                Event("FAIR", "001", "節", "2000-01-01", "2099-12-31", "T3,T2", 4));
 
-            var item = Api.Post("/api/events", new { lang = "TW", type = "001", tags = new[] { "T1", "T2" } })["data"].First();
+            var list = Api.Post("/api/events", new { lang = "TW", type = "001", tags = new[] { "T1", "T2", "T3" } });
+            var item = list["data"].First();
 
             Assert.Equal("NOW", (string)item["id"]);
             Assert.Equal("音樂,藝術", (string)item["tagDesc"]);
+            Assert.Equal(3, (int)list["count"]);
+            Assert.Equal("藝術節,藝術", (string)Api.Post("/api/events", new { lang = "TW", type = "001", tags = new[] { "T3" } })["data"].Single()["tagDesc"]);
         }
 
         [Fact]
@@ -118,6 +123,27 @@ namespace VELLAREX.Tests
             var talk = Api.Post("/api/exhibition", new { lang = "EN", id = "X2" });
             Assert.Equal("Ex One", (string)talk["relations"][0]["event"]["name"]);
             Assert.Equal("1F", (string)talk["relations"][0]["event"]["location"]);
+        }
+
+        [Fact]
+        public void ExhibitionListsCountEveryMatchAndKeepUntaggedOnesAndTagNamesInsideOthers()
+        {
+            SeedEvents(Exhibitions + "insert into eCodeList values ('EVT01007','T3','標籤','Tag set',3,'Y','Y');" +
+                "insert into eExhibition (ExNo,ExType,ExName,ExDateSt,ExDateEn,ExTagSet,ExOrder,ExVerifyYn,PublishDateSt,PublishDateEn) values " +
+                $"('X3','001','展三','2026-01-01','2099-12-31','T3,T1',3,'Y',{Window}),('X4','001','展四','2026-01-01','2099-12-31',null,4,'Y',{Window})," +
+                $"('X5','002','講五','2026-01-01','2099-12-31','T3,T1',5,'Y',{Window});" +
+                "insert into eArtList values ('X4',7,'001','001')");
+
+            var first = Api.Post("/api/exhibitions", new { lang = "TW", type = "001", size = 2 });
+            Assert.Equal(3, (int)first["count"]);
+            Assert.Equal(new[] { "X1", "X3" }, first["data"].Select(e => (string)e["id"]));
+            Assert.Equal("標籤,標", (string)first["data"][1]["tagDesc"]);
+            Assert.Equal("X4", (string)Api.Post("/api/exhibitions", new { lang = "TW", type = "001", size = 2, page = 2 })["data"].Single()["id"]);
+            Assert.Equal("X4", (string)Api.Post("/api/artist", new { lang = "TW", id = "7" })["data"]["exhibitions"].Single()["id"]);
+
+            var learnings = Api.Post("/api/learnings", new { lang = "TW", type = "002", size = 1, page = 2 });
+            Assert.Equal(2, (int)learnings["count"]);
+            Assert.Equal("標籤,標", (string)learnings["data"].Single()["tagDesc"]);
         }
 
         [Fact]

@@ -147,6 +147,9 @@ namespace VELLAREX.Tests
             var list = Api.Post("/api/Residencies", new { lang = "TW", cycle = "002" });
             Assert.Equal(new[] { "R2", "R1" }, list["data"].Select(r => (string)r["id"]));
             Assert.Equal("R1", (string)Api.Post("/api/Residencies", new { lang = "TW", country = "001" })["data"].Single()["id"]);
+            var second = Api.Post("/api/Residencies", new { lang = "TW", cycle = "002", page = 2, size = 1 });
+            Assert.Equal(2, (int)second["count"]);
+            Assert.Equal("R1", (string)second["data"].Single()["id"]);
 
             var residency = Api.Post("/api/Residency", new { lang = "EN", id = "R1" });
             Assert.Equal("Japan", (string)residency["CountryDesc"]);

@@ -37,11 +37,15 @@ namespace VELLAREX.Tests
         [Fact]
         public void OnlyRowsInsideTheirPublishWindowAndVerifiedAreListed()
         {
-            Db.Seed("ePublicArt",
+            Db.Seed("ePublicArt, cBook",
                 "insert into ePublicArt (EvNo,EvName,PublishDateSt,PublishDateEn,VerifyYn) values " +
-                "('NOW','n','2000-01-01','2100-01-01','Y'),('LATER','l','2099-01-01','2100-01-01','Y'),('PAST','p','2000-01-01','2001-01-01','Y'),('UNVERIFIED','u','2000-01-01','2100-01-01','N')");
+                "('NOW','n','2000-01-01','2100-01-01','Y'),('LATER','l','2099-01-01','2100-01-01','Y'),('PAST','p','2000-01-01','2001-01-01','Y'),('UNVERIFIED','u','2000-01-01','2100-01-01','N');" +
+                "insert into cBook (B_No,B_Type,PublishDateSt,PublishDateEn,ExVerifyYn) values ('NOW','001','2000-01-01','2100-01-01','Y'),('PAST','001','2000-01-01','2001-01-01','Y'),('UNVERIFIED','001','2000-01-01','2100-01-01','N')");
 
             Assert.Equal("NOW", (string)Api.Post("/api/publicarts", new { lang = "TW" })["data"].Single()["id"]);
+            var books = Api.Post("/api/BookList", new { lang = "TW", B_Type = "001" });
+            Assert.Equal(1, (int)books["count"]);
+            Assert.Equal("NOW", (string)books["data"].Single()["B_No"]);
         }
 
         [Fact]

@@ -16,6 +16,9 @@ namespace VELLAREX.Controllers
 {
     public class ApplyController : ApiController
     {
+        // The file types an application may upload; the folder is served as it is.
+        static readonly string[] UploadTypes = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".pdf", ".doc", ".docx" };
+
         [HttpPost]
         [SwaggerResponse(HttpStatusCode.OK, "成功", typeof(Response<List<ApplySetting>>))]
         [Route("api/applys")]
@@ -70,7 +73,7 @@ namespace VELLAREX.Controllers
             {
                 if (!Request.Content.IsMimeMultipartContent())
                 {
-                    throw new HttpResponseException(HttpStatusCode.UnsupportedMediaType);
+                    return StatusCode(HttpStatusCode.UnsupportedMediaType);
                 }
                 Response<List<string>> result = new Response<List<string>>();
                 var provider = new MultipartMemoryStreamProvider();
@@ -79,12 +82,14 @@ namespace VELLAREX.Controllers
                 if (!System.IO.Directory.Exists(filePath))
                     System.IO.Directory.CreateDirectory(filePath);
                 int count = 0;
-                var newFileName = Convert.ToString((long)DateTime.Now.ToUniversalTime().Subtract(new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds, 16);
+                var newFileName = Convert.ToString((long)DateTime.Now.ToUniversalTime().Subtract(new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds, 16) + Guid.NewGuid().ToString("N");
                 result.Data = new List<string>();
                 foreach (var file in provider.Contents)
                 {
                     var fileName = file.Headers.ContentDisposition.FileName.Trim('\"');
                     var fileType = System.IO.Path.GetExtension(fileName);
+                    if (!UploadTypes.Contains(fileType.ToLowerInvariant()))
+                        return BadRequest();
                     var newName = newFileName + count.ToString().PadLeft(4, '0') + fileType;
                     var buffer = await file.ReadAsByteArrayAsync();
                     using (var fs = new System.IO.FileStream(filePath + "\\" + newName, System.IO.FileMode.Create, System.IO.FileAccess.Write))

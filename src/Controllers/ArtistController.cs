@@ -41,7 +41,7 @@ namespace VELLAREX.Controllers
                              ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                              LEFT JOIN eCodeList as L
                              ON ExLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
-                             CROSS APPLY STRING_SPLIT(ExTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(ExTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01007'
                              LEFT JOIN eCodeList as CATE

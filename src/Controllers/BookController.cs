@@ -44,7 +44,7 @@ namespace VELLAREX.Controllers
                     where += " OR B_Name_EN LIKE '%'+@B_Name+'%')";
                 }
 
-                string sqlCount = " SELECT COUNT(B_No) from cBook where B_Type = @B_Type ";
+                string sqlCount = " SELECT COUNT(B_No) from cBook where B_Type = @B_Type and PublishDateSt <= getdate() and PublishDateEn >= getdate() and ExVerifyYn = 'Y' ";
 
                 Result.Count = DBHelper.GetCount(sqlCount + where, param);
 

@@ -243,9 +243,9 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                     {
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
-                    // The count runs before the joins and the Is_Publish filter are added, so it
-                    // is taken from a broader set of rows than the page query.
-                    var SQL = @" SELECT COUNT(*)from cCollection as A LEFT JOIN cVarArt as B on A.VA_No = B.VA_No where 1=1 ";
+                    // The count runs before the joins are added, with the same Is_Publish filter
+                    // as the page query.
+                    var SQL = @" SELECT COUNT(*)from cCollection as A LEFT JOIN cVarArt as B on A.VA_No = B.VA_No where A.Is_Publish=1 ";
                     r.Count = DBHelper.GetCount(SQL + SQLwhere, param);
                     if (r.Count > 0)
                     {
@@ -278,9 +278,8 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
 
 
                         // Joins and the Is_Publish filter are put in front of the type filter
-                        // built earlier. The count query above joins only cVarArt and has no
-                        // Is_Publish filter, so Count can exceed the number of rows that can be
-                        // paged.
+                        // built earlier. The count query above joins only cVarArt, which does
+                        // not change the number of rows.
                         SQLwhere = " left join cVarArt as B on A.VA_No=B.VA_No \r\n                            left join cCollectionImgs as CI on A.CN_Rno=CI.CN_Rno and CI.DataSeq='001' and CI.Is_Publish=1\r\n                            left join c1 on A.CN_Rno=c1.CN_Rno \r\n                            left join c2 on A.CN_Rno=c2.CN_Rno where A.Is_Publish=1 " + SQLwhere;
 
 
@@ -328,9 +327,10 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                     {
                         param.Tags = string.Join(";", param.TagList);
                         // In the featured branch the tag join is added before WHERE, so it sits
-                        // between FROM and WHERE in both the count and the data query.
-                        SQLwhere += @" JOIN STRING_SPLIT(@Tags, ';') AS Query_key
-                              ON A.tags LIKE '%'+Query_key.value+'%'";
+                        // between FROM and WHERE in both the count and the data query. It gives
+                        // one row for each item with a whole code of its tags among the tags.
+                        SQLwhere += @" JOIN (SELECT CF_No FROM cCollectionFeatured WHERE EXISTS (SELECT 1 FROM STRING_SPLIT(@Tags, ';') AS Query_key
+                              WHERE ','+tags+',' LIKE '%,'+Query_key.value+',%')) AS Query_key ON A.CF_No = Query_key.CF_No";
                     }
                     if (string.IsNullOrWhiteSpace(param.CN_Type))
                     {
@@ -426,10 +426,10 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                         if (!string.IsNullOrEmpty(param.Classes))
                         {
                             // Each value in ClassList becomes one row of STRING_SPLIT and is
-                            // matched as a substring of the comma-separated CN_Class. A value "1"
-                            // therefore also matches a stored "11".
+                            // matched as a whole code of the comma-separated CN_Class, so a value
+                            // "1" does not match a stored "11".
                             q_Who += @" JOIN STRING_SPLIT(@Classes, ';') AS QueryClass
-                              ON A.CN_Class LIKE '%'+QueryClass.value+'%' ";
+                              ON ','+A.CN_Class+',' LIKE '%,'+QueryClass.value+',%' ";
                         }
                         else
                         {
@@ -446,10 +446,10 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                         param.Tags = string.Join(";", param.TagList);
                         if (!string.IsNullOrEmpty(param.Tags))
                         {
-                            // Tags are matched as substrings of CN_Keywords in the same way as
-                            // classes, and a row that matches several tags appears once per match.
+                            // Tags are matched as whole codes of CN_Keywords in the same way as
+                            // classes.
                             q_Who += @" JOIN STRING_SPLIT(@Tags, ';') AS Query_key
-                              ON A.CN_Keywords LIKE '%'+Query_key.value+'%' ";
+                              ON ','+A.CN_Keywords+',' LIKE '%,'+Query_key.value+',%' ";
                         }
                         else
                         {
@@ -483,7 +483,7 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                         COUNT(*)
                         from 
                         (
-                        select 
+                        select distinct
                         CN_Rno,
                         CN_Type
                         ,isnull(CN_Class_TW,'') as CN_Class_TW,isnull(CN_Class_EN,'') as CN_Class_EN
@@ -498,9 +498,8 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                         from v_cCollection as A ";
 
                     // The class and tag joins go inside the derived table so that they filter
-                    // v_cCollection before the outer WHERE. A row that matches several classes or
-                    // tags appears once per match, which raises both the count and the page
-                    // contents.
+                    // v_cCollection before the outer WHERE. DISTINCT keeps one row for an item
+                    // that matches several classes or tags.
                     SQL += q_Who;
 
                     SQL += ") as A  where 1=1 ";
@@ -524,7 +523,7 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                         ,MODIFYDT
                         from 
                         (
-                        select 
+                        select distinct
                         CN_Rno,
                         CN_Type
                         ,isnull(CN_Class_TW,'') as CN_Class_TW,isnull(CN_Class_EN,'') as CN_Class_EN
@@ -700,8 +699,8 @@ WHERE CF_No = @Id and CFLang = @Language ORDER BY DataSeq ASC, SectionType ASC "
                     // language; rows are pre-sorted by DataSeq and then SectionType.
                     data.DetailList = DataHelper.DetailGrouping(DBHelper.GetData<EventDetail>(SQL, param), param.Language);
 
-                    // The left joins mean a highlight with no linked items still gives one row,
-                    // with null item fields.
+                    // The join to cCollection keeps a highlight with no linked items from giving
+                    // a row with null item fields.
                     SQL = @" 
 select 
 	C.CN_Rno ,C.CN_Type
@@ -711,7 +710,7 @@ select
     , @Language as Language 
 	from cCollectionFeatured AS A
 	left join cCollectionFeaturedCP AS B on A.CF_No =B.CF_No
-	left join cCollection AS C on B.CN_Rno=C.CN_Rno
+	join cCollection AS C on B.CN_Rno=C.CN_Rno
 	--left join eCodeList as t3 on C.CN_Type=t3.CodeID and t3.CodeKey='INF01007'
 	left join cCollectionImgs as CI on C.CN_Rno=CI.CN_Rno and CI.DataSeq='001' and CI.Is_Publish=1 
 where A.IsPublish=1 AND A.CN_Type=1 AND A.CF_No= @Id 
@@ -857,9 +856,10 @@ select A.cn_rno  as CF_No,C1.qvalue
                         }
                         dir.RelationList.Add(relation);
                     }
-                    // Adds the last open folder, which the loop never closes itself. With an empty
-                    // list this adds one CFDir whose DirName and RelationList are null.
-                    data.DirList.Add(dir);
+                    // Adds the last open folder, which the loop never closes itself; an empty list
+                    // opened none.
+                    if (!string.IsNullOrEmpty(dir.DirName))
+                        data.DirList.Add(dir);
                     r.Count = 1;
                     r.Data = data;
                 }

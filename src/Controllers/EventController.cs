@@ -81,7 +81,7 @@ namespace VELLAREX.Controllers
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
 
-                    var sqlstr = " SELECT COUNT(*) FROM eMedia";
+                    var sqlstr = " SELECT COUNT(DISTINCT MediaNo) FROM eMedia";
                     // If nothing matches, the data query is skipped and an empty list is returned
                     // with Count 0.
                     response.Count = DBHelper.GetCount((sqlstr + whereSql), param);
@@ -99,7 +99,7 @@ namespace VELLAREX.Controllers
 									 @Language as Language, a.CodeDesc as TypeDesc, a.CodeDescEn as TypeDescEn									 
 									 from eMedia
 									 left join eCodeList a on a.CodeKey = 'EVT01002' and a.CodeId = '003' 
-                        CROSS APPLY STRING_SPLIT(EvTagSet, ',') AS tags
+                        CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01006' ";
 
@@ -116,9 +116,6 @@ namespace VELLAREX.Controllers
                         whereSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                         response.Data = DBHelper.GetData<Event>(sqlstr + whereSql, param);
-                        // Count is replaced with the number of rows on this page, so clients
-                        // receive the page size, not the total match count.
-                        response.Count = response.Data.Count;
 
                         foreach (Event item in response.Data)
                         {
@@ -265,7 +262,7 @@ namespace VELLAREX.Controllers
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
 
-                    var sqlstr = " SELECT COUNT(*) FROM eEventMain";
+                    var sqlstr = " SELECT COUNT(DISTINCT EvNo) FROM eEventMain";
                     response.Count = DBHelper.GetCount((sqlstr + whereSql), param);
                     if (response.Count > 0)
                     {
@@ -291,7 +288,7 @@ namespace VELLAREX.Controllers
                              on NoticeCode = NT.CodeId AND NT.CodeKey = 'EVT01014'
                              LEFT JOIN eCodeList as A
                              ON EvAge = A.CodeId AND A.CodeKey = 'EVT01005'
-                             CROSS APPLY STRING_SPLIT(EvTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = (case when EvType = '002' then 'EVT01013' else 'EVT01006' end) " + whereSql;
 
@@ -307,22 +304,20 @@ namespace VELLAREX.Controllers
                         whereSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                         response.Data = DBHelper.GetData<Event>(sqlstr + whereSql, param);
-                        response.Count = response.Data.Count;
 
                         foreach (Event item in response.Data)
                         {
                             // The tag-filter join and the tag split multiply rows, so STRING_AGG
                             // can repeat names. This keeps the first occurrence of each, e.g.
-                            // "Art,Music,Art" becomes "Art,Music". The check is a substring
-                            // search, so a name contained in an earlier one is also dropped: "Art
-                            // Fair,Art" becomes "Art Fair".
+                            // "Art,Music,Art" becomes "Art,Music". Whole names are compared,
+                            // so "Art Fair,Art" stays as it is.
                             if (!string.IsNullOrWhiteSpace(item.EventTagDesc))
                             {
                                 string[] tags = item.EventTagDesc.Split(',');
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -338,7 +333,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -390,7 +385,7 @@ namespace VELLAREX.Controllers
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
 
-                    sqlstr = " SELECT COUNT(*) FROM eMedia";
+                    sqlstr = " SELECT COUNT(DISTINCT MediaNo) FROM eMedia";
                     response2.Count = DBHelper.GetCount((sqlstr + whereSql), param);
                     if (response2.Count > 0)
                     {
@@ -403,7 +398,7 @@ namespace VELLAREX.Controllers
 									 @Language as Language, a.CodeDesc as TypeDesc, a.CodeDescEn as TypeDescEn									 
 									 from eMedia
 									 left join eCodeList a on a.CodeKey = 'EVT01002' and a.CodeId = '003' 
-                        CROSS APPLY STRING_SPLIT(EvTagSet, ',') AS tags
+                        CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01006' ";
 
@@ -416,7 +411,6 @@ namespace VELLAREX.Controllers
                         whereSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                         response2.Data = DBHelper.GetData<Event>(sqlstr + whereSql, param);
-                        response2.Count = response2.Data.Count;
 
                         foreach (Event item in response2.Data)
                         {
@@ -449,7 +443,7 @@ namespace VELLAREX.Controllers
 
                     if (response2.Count > 0)
                     {
-                        // Count becomes the sum of the two page sizes, and media are appended
+                        // Count becomes the sum of the two totals, and media are appended
                         // after the themes, not interleaved by order.
                         response.Count = response.Count + response2.Count;
                         foreach (Event item in response2.Data)
@@ -561,7 +555,7 @@ namespace VELLAREX.Controllers
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
 
-                    var sqlstr = " SELECT COUNT(*) FROM eEventMain";
+                    var sqlstr = " SELECT COUNT(DISTINCT EvNo) FROM eEventMain";
                     response.Count = DBHelper.GetCount((sqlstr + whereSql), param);
                     if (response.Count > 0)
                     {
@@ -583,7 +577,7 @@ namespace VELLAREX.Controllers
                              on NoticeCode = NT.CodeId AND NT.CodeKey = 'EVT01014'
                              LEFT JOIN eCodeList as A
                              ON EvAge = A.CodeId AND A.CodeKey = 'EVT01005'
-                             CROSS APPLY STRING_SPLIT(EvTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = (case when EvType = '002' then 'EVT01013' else 'EVT01006' end) " + whereSql;
 
@@ -597,7 +591,6 @@ namespace VELLAREX.Controllers
                         whereSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                         response.Data = DBHelper.GetData<Event>(sqlstr + whereSql, param);
-                        response.Count = response.Data.Count;
 
                         foreach (Event item in response.Data)
                         {
@@ -607,7 +600,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -622,7 +615,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -743,7 +736,7 @@ namespace VELLAREX.Controllers
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
 
-                    var sqlstr = " SELECT COUNT(*) FROM eEventMain";
+                    var sqlstr = " SELECT COUNT(DISTINCT EvNo) FROM eEventMain";
                     response.Count = DBHelper.GetCount((sqlstr + whereSql), param);
                     if (response.Count > 0)
                     {
@@ -765,7 +758,7 @@ namespace VELLAREX.Controllers
                              on NoticeCode = NT.CodeId AND NT.CodeKey = 'EVT01014'
                              LEFT JOIN eCodeList as A
                              ON EvAge = A.CodeId AND A.CodeKey = 'EVT01005'
-                             CROSS APPLY STRING_SPLIT(EvTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = (case when EvType = '002' then 'EVT01013' else 'EVT01006' end) " + whereSql;
 
@@ -779,7 +772,6 @@ namespace VELLAREX.Controllers
                         whereSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                         response.Data = DBHelper.GetData<Event>(sqlstr + whereSql, param);
-                        response.Count = response.Data.Count;
 
                         foreach (Event item in response.Data)
                         {
@@ -789,7 +781,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -804,7 +796,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -921,7 +913,7 @@ namespace VELLAREX.Controllers
                         param.Count = ConfigManager.SystemSettings.DefaultPageSize;
                     }
 
-                    var sqlstr = " SELECT COUNT(*) FROM eEventMain";
+                    var sqlstr = " SELECT COUNT(DISTINCT EvNo) FROM eEventMain";
                     response.Count = DBHelper.GetCount((sqlstr + whereSql), param);
                     if (response.Count > 0)
                     {
@@ -943,7 +935,7 @@ namespace VELLAREX.Controllers
                              on NoticeCode = NT.CodeId AND NT.CodeKey = 'EVT01014'
                              LEFT JOIN eCodeList as A
                              ON EvAge = A.CodeId AND A.CodeKey = 'EVT01005'
-                             CROSS APPLY STRING_SPLIT(EvTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = (case when EvType = '002' then 'EVT01013' else 'EVT01006' end) " + whereSql;
 
@@ -957,7 +949,6 @@ namespace VELLAREX.Controllers
                         whereSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                         response.Data = DBHelper.GetData<Event>(sqlstr + whereSql, param);
-                        response.Count = response.Data.Count;
 
                         foreach (Event item in response.Data)
                         {
@@ -967,7 +958,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -982,7 +973,7 @@ namespace VELLAREX.Controllers
                                 string NewTag = "";
                                 for (int i = 0; i < tags.Length; i++)
                                 {
-                                    if (NewTag.IndexOf(tags[i]) < 0)
+                                    if (("," + NewTag + ",").IndexOf("," + tags[i] + ",") < 0)
                                     {
                                         if (NewTag.Length > 0) NewTag += ",";
                                         NewTag += tags[i];
@@ -1017,9 +1008,9 @@ namespace VELLAREX.Controllers
         [Route("api/event")]
         public IHttpActionResult GetEvent(EventRequest param)
         {
-            // Language and Id are both required; without them the call returns an empty success
-            // rather than an error.
-            if (string.IsNullOrEmpty(param.Language) || string.IsNullOrEmpty(param.Id))
+            // Language and Id are both required; without them, or without a body, the call
+            // returns an empty success rather than an error.
+            if (string.IsNullOrEmpty(param?.Language) || string.IsNullOrEmpty(param.Id))
             {
                 return Ok();
             }
@@ -1044,7 +1035,7 @@ namespace VELLAREX.Controllers
                         ON EvLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
                         LEFT JOIN eCodeList as A
                         ON EvAge = A.CodeId AND A.CodeKey = 'EVT01005'
-                        CROSS APPLY STRING_SPLIT(EvTagSet,',') AS tags 
+                        CROSS APPLY STRING_SPLIT(isnull(EvTagSet,''),',') AS tags 
                         LEFT JOIN eCodeList as CT
                         ON tags.VALUE = CT.CodeId AND CT.CodeKey = (case when EvType = '002' then 'EVT01013' else 'EVT01006' end)
                              LEFT JOIN eCodeList as NT

@@ -116,7 +116,7 @@ namespace VELLAREX.Controllers
                 if (param.Count < 1)
                     param.Count = BLL.ConfigManager.SystemSettings.DefaultPageSize;
 
-                string strSelect = @" SELECT COUNT(*) FROM eExhibition";
+                string strSelect = @" SELECT COUNT(DISTINCT ExNo) FROM eExhibition";
                 ret.Count = DBHelper.GetCount(strSelect + strSql, param);
 
                 // The detail query only runs when the COUNT finds matches. Otherwise Data is an
@@ -133,7 +133,7 @@ namespace VELLAREX.Controllers
                              ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                              LEFT JOIN eCodeList as L
                              ON ExLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
-                             CROSS APPLY STRING_SPLIT(ExTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(ExTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01007'";
                     // The join and APPLY clauses must precede the filter, because the filter
@@ -153,7 +153,6 @@ namespace VELLAREX.Controllers
                     strSql += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
 
                     ret.Data = DBHelper.GetData<Models.Exhibition>(strSelect + strSql, param);
-                    ret.Count = ret.Data.Count;
                     
 
                     //處理重複tags
@@ -165,7 +164,7 @@ namespace VELLAREX.Controllers
                             var tag = "";
                             for (int i = 0; i < tags.Length; i++)
                             {
-                                if (tag.IndexOf(tags[i]) < 0)
+                                if (("," + tag + ",").IndexOf("," + tags[i] + ",") < 0)
                                 {
                                     if (tag.Length > 0) tag += ",";
                                     tag += tags[i];
@@ -180,7 +179,7 @@ namespace VELLAREX.Controllers
                             var tagen = "";
                             for (int i = 0; i < tagsEn.Length; i++)
                             {
-                                if (tagen.IndexOf(tagsEn[i]) < 0)
+                                if (("," + tagen + ",").IndexOf("," + tagsEn[i] + ",") < 0)
                                 {
                                     if (tagen.Length > 0) tagen += ",";
                                     tagen += tagsEn[i];
@@ -236,7 +235,7 @@ namespace VELLAREX.Controllers
                         ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                         LEFT JOIN eCodeList as L
                         ON ExLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
-                        CROSS APPLY STRING_SPLIT(ExTagSet,',') AS tags 
+                        CROSS APPLY STRING_SPLIT(isnull(ExTagSet,''),',') AS tags 
                         LEFT JOIN eCodeList as CT
                         ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01007'
                         LEFT JOIN eCodeList as NT

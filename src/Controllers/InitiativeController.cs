@@ -71,7 +71,7 @@ namespace VELLAREX.Controllers
                 string sql = "select a.EvNo, a.EvMainImg, a.EvListImg, a.EvName, a.EvNameEn, a.EvAuthor, a.EvAuthorEn,\r\n" +
                         "a.EvYear, a.EvOrder, @Language as Language\r\n" +
                         "from eInitiative a\r\n" +
-                                "WHERE a.EvNo = @Id ";
+                                "WHERE a.EvNo = @Id and a.PublishDateSt <= getdate() and a.PublishDateEn >= getdate() and a.VerifyYn = 'Y' ";
 
                 InitiativeComplete RepData = DBHelper.GetSingleData<InitiativeComplete>(sql, param);
 
@@ -85,7 +85,7 @@ namespace VELLAREX.Controllers
                     sql = "SELECT EM.EvNo, EvListImg, EvName, EvNameEn, EvAuthor, EvAuthorEn, EvYear, @Language as Language\r\n" +
                           "FROM eRelation R\r\n" +
                           "LEFT JOIN eInitiative EM ON EM.EvNo = R.RelateNo\r\n" +
-                          "WHERE R.EvNo = @Id ORDER BY DataSeq ASC, RelateType ASC";
+                          "WHERE R.EvNo = @Id and EM.PublishDateSt <= getdate() and EM.PublishDateEn >= getdate() and EM.VerifyYn = 'Y' ORDER BY DataSeq ASC, RelateType ASC";
                     RepData.Relations = DBHelper.GetData<Initiative>(sql, param);
                     sql = " select @Language as Language, DataSeq, FileName, FileNameEn, FileUrl from efileDownload where EvNo = @Id order by DataSeq ";
                     RepData.downloads = DBHelper.GetData<Downloads>(sql, param);

@@ -139,7 +139,7 @@ namespace VELLAREX.Controllers
 
                 // The total is counted with the bare filter first, so the heavier grouped page
                 // query only runs when something matches.
-                string sqlClause = @" SELECT COUNT(*) FROM eExhibition";
+                string sqlClause = @" SELECT COUNT(DISTINCT ExNo) FROM eExhibition";
                 response.Count = DBHelper.GetCount(sqlClause + whereClause, param);
 
                 if (response.Count > 0)
@@ -158,7 +158,7 @@ namespace VELLAREX.Controllers
                              ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                              LEFT JOIN eCodeList as L
                              ON ExLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
-                             CROSS APPLY STRING_SPLIT(ExTagSet,',') AS tags 
+                             CROSS APPLY STRING_SPLIT(isnull(ExTagSet,''),',') AS tags 
                              LEFT JOIN eCodeList as CT
                              ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01007'" + whereClause;
                     // Every non-aggregated column in the SELECT must appear here. A column added
@@ -170,9 +170,6 @@ namespace VELLAREX.Controllers
                     whereClause += String.Format(" OFFSET {0} ROWS", (param.Page - 1) * param.Count);
                     whereClause += String.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
                     response.Data = DBHelper.GetData<Exhibition>(sqlClause + whereClause, param);
-                    // Count is overwritten with the size of the returned page, so the response
-                    // does not carry the overall total.
-                    response.Count = response.Data.Count;
                     // The joins can repeat a tag description within the aggregated string. Each
                     // string is rebuilt keeping first occurrences in their original order.
                     foreach (Exhibition ex in response.Data)
@@ -183,7 +180,7 @@ namespace VELLAREX.Controllers
                             string tagDesc = "";
                             for (int i = 0; i < tags.Length; i++)
                             {
-                                if (tagDesc.IndexOf(tags[i]) < 0)
+                                if (("," + tagDesc + ",").IndexOf("," + tags[i] + ",") < 0)
                                 {
                                     if (tagDesc.Length > 0) tagDesc += ",";
                                     tagDesc += tags[i];
@@ -199,7 +196,7 @@ namespace VELLAREX.Controllers
                             string tagDesc = "";
                             for(int i=0; i<tags.Length; i++)
                             {
-                                if(tagDesc.IndexOf(tags[i]) < 0)
+                                if (("," + tagDesc + ",").IndexOf("," + tags[i] + ",") < 0)
                                 {
                                     if (tagDesc.Length > 0) tagDesc += ",";
                                     tagDesc += tags[i];
@@ -251,7 +248,7 @@ namespace VELLAREX.Controllers
                         ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                         LEFT JOIN eCodeList as L
                         ON ExLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
-                        CROSS APPLY STRING_SPLIT(ExTagSet,',') AS tags 
+                        CROSS APPLY STRING_SPLIT(isnull(ExTagSet,''),',') AS tags 
                         LEFT JOIN eCodeList as CT
                         ON tags.VALUE = CT.CodeId AND CT.CodeKey = 'EVT01007'
                         LEFT JOIN eCodeList as NT

@@ -82,7 +82,7 @@ namespace VELLAREX.Controllers
                         "a.EvYear, a.EvOrder, b.CodeDesc as TypeDesc, b.CodeDescEn as TypeDescEn, @Language as Language\r\n" +
                         "from ePublicArt a\r\n" +
                         "left join eCodeList b on b.CodeKey = 'EVT01018' and b.CodeId = a.EvType\r\n" +
-                                "WHERE a.EvNo = @Id ";
+                                "WHERE a.EvNo = @Id and a.PublishDateSt <= getdate() and a.PublishDateEn >= getdate() and a.VerifyYn = 'Y' ";
 
                 PublicArtComplete RepData = DBHelper.GetSingleData<PublicArtComplete>(sql, param);
 
@@ -99,7 +99,7 @@ namespace VELLAREX.Controllers
                             "LEFT JOIN ePublicArt EM ON EM.EvNo = R.RelateNo\r\n" +
                             " LEFT JOIN eCodeList as ET\r\n" +
                              " ON EvType = ET.CodeId AND ET.CodeKey = 'EVT01018'\r\n" +
-                          "WHERE R.EvNo = @Id ORDER BY DataSeq ASC, RelateType ASC";
+                          "WHERE R.EvNo = @Id and EM.PublishDateSt <= getdate() and EM.PublishDateEn >= getdate() and EM.VerifyYn = 'Y' ORDER BY DataSeq ASC, RelateType ASC";
                     RepData.Relations = DBHelper.GetData<PublicArt>(sql, param);
                     sql = " select @Language as Language, DataSeq, FileName, FileNameEn, FileUrl from efileDownload where EvNo = @Id order by DataSeq ";
                     RepData.downloads = DBHelper.GetData<Downloads>(sql, param);

@@ -79,8 +79,9 @@ namespace VELLAREX.Controllers
                              "" + where;
 
                     where += " ORDER BY ExOrder ASC, ExDateSt DESC";
+                    where += string.Format(" OFFSET {0} ROWS", (param.Page - 1) * param.Count);
+                    where += string.Format(" FETCH NEXT {0} ROWS ONLY", param.Count);
                     Result.Data = DBHelper.GetData<Residencies>(sql + where, param);
-                    Result.Count = Result.Data.Count;
                 }
                 else
                 {

@@ -330,7 +330,7 @@ where CI.Is_Publish=1 AND A.CN_Rno= @Id ";
                         // between FROM and WHERE in both the count and the data query. It gives
                         // one row for each item with a whole code of its tags among the tags.
                         SQLwhere += @" JOIN (SELECT CF_No FROM cCollectionFeatured WHERE EXISTS (SELECT 1 FROM STRING_SPLIT(@Tags, ';') AS Query_key
-                              WHERE ','+tags+',' LIKE '%,'+Query_key.value+',%')) AS Query_key ON A.CF_No = Query_key.CF_No";
+                              WHERE ','+tags+',' LIKE '%,'+Query_key.value+',%')) AS Tagged ON A.CF_No = Tagged.CF_No";
                     }
                     if (string.IsNullOrWhiteSpace(param.CN_Type))
                     {

@@ -46,8 +46,9 @@ namespace VELLAREX.Tests
             preflight.Headers.Add("Access-Control-Request-Headers", "content-type");
             var answer = Api.Send(preflight);
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
-            Assert.Equal("POST", answer.Headers.GetValues("Access-Control-Allow-Methods").Single());
             Assert.Equal("*", answer.Headers.GetValues("Access-Control-Allow-Origin").Single());
+            Assert.Equal("content-type", answer.Headers.GetValues("Access-Control-Allow-Headers").Single());
+            Assert.False(answer.Headers.Contains("Access-Control-Allow-Methods"));
         }
 
         [Fact]

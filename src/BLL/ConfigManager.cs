@@ -24,8 +24,7 @@ namespace VELLAREX.BLL
             string xmlFilePath = folderPath + fileName;
             if (File.Exists(xmlFilePath))
             {
-                string xmlString = File.ReadAllText(xmlFilePath);
-                return xmlString;
+                return File.ReadAllText(xmlFilePath);
             }
             else
             {

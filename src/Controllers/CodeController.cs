@@ -29,11 +29,11 @@ namespace VELLAREX.Controllers
             {
                 if (string.IsNullOrEmpty(param.Id)) param.Id = "000";
 
-                string where = " SELECT CodeKey, CodeID, CodeDesc, CodeDescEn, CodeOrder FROM eCodeList ";
-                where += " WHERE CodeKey = @Id and DispYn = 'Y'and EnableYn = 'Y' ";
-                where += " ORDER BY  CodeOrder ASC";
+                string sql = " SELECT CodeKey, CodeID, CodeDesc, CodeDescEn, CodeOrder FROM eCodeList ";
+                sql += " WHERE CodeKey = @Id and DispYn = 'Y'and EnableYn = 'Y' ";
+                sql += " ORDER BY  CodeOrder ASC";
 
-                List<Code> Result = DBHelper.GetData<Code>(where, param);
+                List<Code> Result = DBHelper.GetData<Code>(sql, param);
 
                 return Ok(Result);
             }

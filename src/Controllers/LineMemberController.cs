@@ -38,16 +38,16 @@ namespace VELLAREX.Controllers
                 string ErrMsg = "";
                
                
-                string TodoJson = JsonConvert.SerializeObject(param);        //轉JSON
-                JObject jo = JObject.Parse(TodoJson);
-                string jArray = jo["MemberList"].ToString();
+                string paramJson = JsonConvert.SerializeObject(param);        //轉JSON
+                JObject jo = JObject.Parse(paramJson);
+                string memberListJson = jo["MemberList"].ToString();
                 
                 rStoreProc StoreProc = new rStoreProc(WebConfigurationManager.ConnectionStrings["ZALVERO"].ConnectionString);
                 StoreProc.StoreProcedureName = "SP_SetLineMember";
 
                 StoreProc.SetupSqlCommand(ref ErrMsg);
                
-                StoreProc.SqlCmd.Parameters["@LineMember_RSPN"].Value = jArray;
+                StoreProc.SqlCmd.Parameters["@LineMember_RSPN"].Value = memberListJson;
             
 
                 if (!StoreProc.GetDataTableWithStoreProcedure(ref Dt, ref ErrMsg))

@@ -104,7 +104,7 @@ namespace VELLAREX.Helper
                 var AuthorList = DBHelper.GetData<Artist>("SELECT VA_No, VA_Pic, VA_AuthCH, VA_AuthEN, VAS_BrfIntroCH, VAS_BrfIntroEN FROM cVarArt WHERE VA_No in (@0)", ArtworkExhibition.Select(a => a.SectionLink).ToList());
 
                 string checkString = null;
-                EventDetail TP311 = null;
+                EventDetail head = null;
 
                 foreach (var item in ArtworkExhibition)
                 {
@@ -114,7 +114,7 @@ namespace VELLAREX.Helper
                     if (item.SectionContent != checkString)
                     {
                         checkString = item.SectionContent;
-                        TP311 = item;
+                        head = item;
 
                         var res = codeList.FirstOrDefault(c => c.CodeID == item.SectionContent);
 
@@ -128,7 +128,7 @@ namespace VELLAREX.Helper
 
                     if (res1 != null)
                     {
-                        TP311.RelatedItems.Add(new EventDetail
+                        head.RelatedItems.Add(new EventDetail
                         {
                             Sequence = item.Sequence,
                             SectionType = "006",

@@ -129,7 +129,7 @@ namespace VELLAREX.Controllers
                                      , STRING_AGG(CT.CodeDesc, ',') as TagDesc, STRING_AGG(CT.CodeDescEn, ',') as TagDescEn
                             FROM eExhibition";
 
-                    var strSql2 = @" LEFT JOIN eCodeList as ET
+                    var strJoins = @" LEFT JOIN eCodeList as ET
                              ON ExType = ET.CodeId AND ET.CodeKey = 'EVT01004'
                              LEFT JOIN eCodeList as L
                              ON ExLocationNo = L.CodeId AND L.CodeKey = 'EVT01003'
@@ -139,7 +139,7 @@ namespace VELLAREX.Controllers
                     // The join and APPLY clauses must precede the filter, because the filter
                     // string begins with the optional tag JOIN and then its WHERE clause. The same
                     // filter text was first appended to a COUNT query that needs no lookups.
-                    strSql = strSql2 + strSql;
+                    strSql = strJoins + strSql;
 
 
                     strSql += @" GROUP BY ExNo, ExType ,ExListImg ,ExMainImg ,ExName ,ExNameEn ,ExDateSt ,ExDateEn

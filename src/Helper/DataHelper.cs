@@ -116,37 +116,37 @@ namespace VELLAREX.Helper
                         checkString = item.SectionContent;
                         head = item;
 
-                        var res = codeList.FirstOrDefault(c => c.CodeID == item.SectionContent);
+                        var code = codeList.FirstOrDefault(c => c.CodeID == item.SectionContent);
 
-                        if (res != null)
+                        if (code != null)
                         {
-                            item.SectionContent = Language == "TW" ? res.CodeDesc : res.CodeDescEn;
+                            item.SectionContent = Language == "TW" ? code.CodeDesc : code.CodeDescEn;
                         }
                     }
 
-                    var res1 = AuthorList.FirstOrDefault(a => a.VA_No.ToString() == item.SectionLink);
+                    var author = AuthorList.FirstOrDefault(a => a.VA_No.ToString() == item.SectionLink);
 
-                    if (res1 != null)
+                    if (author != null)
                     {
                         head.RelatedItems.Add(new EventDetail
                         {
                             Sequence = item.Sequence,
                             SectionType = "006",
-                            SectionContent = res1.VA_Pic,
+                            SectionContent = author.VA_Pic,
                             RelatedItems = new List<EventDetail>
                             {
                                 new EventDetail
                                 {
                                     Sequence = item.Sequence,
                                     SectionType = "007",
-                                    SectionContent = Language == "TW" ? res1.VA_AuthCH : res1.VA_AuthEN,
-                                    SectionLink = res1.VA_No.ToString()
+                                    SectionContent = Language == "TW" ? author.VA_AuthCH : author.VA_AuthEN,
+                                    SectionLink = author.VA_No.ToString()
                                 },
                                 new EventDetail
                                 {
                                     Sequence = item.Sequence,
                                     SectionType = "008",
-                                    SectionContent = Language == "TW" ? res1.VAS_BrfIntroCH : res1.VAS_BrfIntroEN
+                                    SectionContent = Language == "TW" ? author.VAS_BrfIntroCH : author.VAS_BrfIntroEN
                                 }
                             }
                         });
